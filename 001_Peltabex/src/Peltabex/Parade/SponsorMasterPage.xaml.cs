@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Peltabex.Parade
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SponsorMasterPage : ContentPage
+    {
+
+        #region FIELDS
+        private branoRo.Models.Event mEvent;
+
+        #endregion
+
+
+        #region INTERFACE
+
+        public bool IsRefreshing { get; set; }
+
+        #endregion
+
+        #region PROPERTIES
+        private branoRo.Models.Event Event
+        {
+            get
+            {
+                mEvent =Task.Run<branoRo.Models.Event> ( () => {
+                    return App.ContestManager.GetEventAsync(Constants.SponsorsId, !IsRefreshing);
+                }).Result;
+                
+                return mEvent;
+
+            }
+            set { this.mEvent = value; }
+        }
+
+        private ObservableCollection<SponsorGroup> GroupedItems { get; set; } = new ObservableCollection<SponsorGroup>();
+
+        #endregion
+
+        #region CONSTRUCTOR
+        public SponsorMasterPage()
+		{
+            InitializeComponent();
+
+            this.BackgroundColor = Color.FromHex("#006600");
+            this.Title = "Parade Sponsors";
+
+            lstView.ItemSelected += OnItemSelected;
+            lstView.ItemsSource = GroupedItems;
+            lstView.IsGroupingEnabled = true;
+
+        }
+        #endregion
+
+
+        #region METHODS
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            LoadPage();
+        }
+
+        private void LoadPage()
+        {
+            GroupedItems.Clear();
+
+            try
+            {
+                if (Event != null)
+                {
+                    foreach (branoRo.Models.EventGroup g in mEvent.EventGroups.OrderBy(g => g.ViewOrder))
+                    {
+                        List<branoRo.Models.EventEntry> oes = g.EventEntries.OrderBy(o => o.Position).ToList();
+
+                        SponsorGroup sg = new SponsorGroup(g.Name, "");
+
+                        foreach (branoRo.Models.EventEntry act in oes)
+                        {
+                            sg.Add(new SponsorModel(act.Id.ToString(), act.Name.Trim(), act.Description.Trim(), act.ShortDescription.Trim(), act.Address.Trim(), act.Website.Trim(), act.Email.Trim(), act.Phone.Trim(),act.Fax.Trim(), act.Postal.Trim(),act.Unit.Trim(), act.Street.Trim(), act.City.Trim(), act.Region.Trim(), act.Country.Trim(), Utilities.Base64ToImage(act.Logo)?.Source));
+                        }
+
+                        GroupedItems.Add(sg);
+                    }
+
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+            IsRefreshing = false;
+
+        }
+
+        async void OnHomeClick(object sender, EventArgs e)
+        {
+            await Navigation.PopToRootAsync();
+        }
+
+        async void OnLineupClick(object sender, EventArgs e)
+        {
+           await Navigation.PushAsync(new LineUpPage());
+        }
+
+        async void OnDealsClick(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new DealMasterPage());
+        }
+
+        async void OnMapsClick(object sender, EventArgs e)
+        {
+
+           await Navigation.PushAsync(new MapPage());
+        }
+        async void OnMoreClick(object sender, EventArgs e)
+        {
+
+           await Navigation.PushAsync(new FlyoutPage());
+        }
+
+        protected async void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            var item = e.SelectedItem as SponsorModel;
+            if (item != null)
+            {
+                var detailPage = (SponsorDetailPage)Activator.CreateInstance(item.TargetType);
+                detailPage.SetSponsor(item);
+                await Navigation.PushAsync(detailPage);
+
+                lstView.SelectedItem = null;
+            }
+        }
+
+        protected void OnRefreshing(object sender, EventArgs e)
+        {
+            if (IsRefreshing == true) return;
+
+            
+                IsRefreshing = true;
+
+                this.mEvent = null;
+
+                LoadPage();
+
+            lstView.EndRefresh();
+
+            IsRefreshing = false;
+        }
+
+        #endregion
+    }
+}
