@@ -6,7 +6,7 @@ using System.Text;
 using System.Threading.Tasks;
 using branoRo.Models;
 using Newtonsoft.Json;
-using branoRo.Models.Enums;
+using static branoRo.Models.Enums;
 
 
 namespace Peltabex.Parade

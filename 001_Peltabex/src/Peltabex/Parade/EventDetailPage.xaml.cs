@@ -1,4 +1,3 @@
-using Peltabex.Parade.Pages;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -9,7 +9,6 @@ using Xamarin.Forms.Maps;
 using Xamarin.Forms.Xaml;
 
 using branoRo.Models;
-using branoRo.Managers;
 
 namespace Peltabex.Parade
 {

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using branoRo.Models;
-using branoRo.Models.Enums;
+using static branoRo.Models.Enums;
 
 namespace Peltabex.Parade
 {

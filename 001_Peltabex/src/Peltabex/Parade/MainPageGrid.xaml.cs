@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Peltabex.Parade.Controls;
-using Peltabex.Parade.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

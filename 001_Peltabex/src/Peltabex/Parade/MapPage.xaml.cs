@@ -6,7 +6,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using branoRo.Models;
-using branoRo.Models.Enums;
+using static branoRo.Models.Enums;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Xamarin.Forms.Xaml;
@@ -167,7 +167,7 @@ namespace Peltabex.Parade
 				var paradePins = new List<ParadePin>();
 				foreach (var pin in mRoutePathPins.OrderBy(p => p.SeqPin))
 				{
-					coordinates.Add(new Position(pin.Latitude, pin.Longitude));
+					coordinates.Add(new Position((double)pin.Latitude, (double)pin.Longitude));
 
 					if (count == 1)
 					{
@@ -212,11 +212,11 @@ namespace Peltabex.Parade
 						if (currentGroup != pin.SeqGroup) {
 							for (var x = 1; x < indexPin; x++) {
 								var pinLast = pathPins [indexGroup - 1 - x];
-								coordinates.Add (new Position (pinLast.Latitude, pinLast.Longitude));
+								coordinates.Add (new Position ((double)pinLast.Latitude, (double)pinLast.Longitude));
 							}
 						}
 
-						coordinates.Add (new Position (pin.Latitude, pin.Longitude));
+						coordinates.Add (new Position ((double)pin.Latitude, (double)pin.Longitude));
 						indexPin = pin.SeqPin;
 						currentGroup = pin.SeqGroup;
 					}
@@ -463,7 +463,7 @@ namespace Peltabex.Parade
 		[Obsolete]
 		private ParadePin GetParadePin(ContestPathPin pathPoint, string id = "", string label = "", string description = "", string url = "", string address = "", PinType pinType = PinType.Place, float markerColor = 0, MarkerType markerType = MarkerType.None, Object model = null)
 		{
-			return GetParadePin(new Position(pathPoint.Latitude, pathPoint.Longitude), id, label, description, url, address, pinType, markerColor, markerType, model);
+			return GetParadePin(new Position((double)pathPoint.Latitude, (double)pathPoint.Longitude), id, label, description, url, address, pinType, markerColor, markerType, model);
 		}
 
 		/// <summary>

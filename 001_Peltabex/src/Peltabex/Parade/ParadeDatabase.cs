@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using SQLite;
 using SQLiteNetExtensions.Extensions;
 using branoRo.Models;
-using branoRo.Models.Enums;
+using static branoRo.Models.Enums;
 using Peltabex.Parade.Models;
 
 namespace Peltabex.Parade

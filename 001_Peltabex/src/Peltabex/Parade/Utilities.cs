@@ -14,7 +14,7 @@ namespace Peltabex.Parade
         /// </summary>
         /// <param name="base64String"></param>
         /// <returns></returns>
-        public static Image Base64ToImage(string base64String)
+        public static Image Base64ToImage(this string base64String)
         {
             Image image = null;
             try
@@ -46,7 +46,7 @@ namespace Peltabex.Parade
         /// <param name="fontAttributes"></param>
         /// <param name="uri"></param>
         /// <returns></returns>
-        public static Label CreateLabel(string text, Color color, double fountSize, LayoutOptions horizontalOptions, FontAttributes fontAttributes = FontAttributes.None, string uri = "")
+        public static Label CreateLabel(string text, Color color, double fountSize = 16, LayoutOptions horizontalOptions = default(LayoutOptions), FontAttributes fontAttributes = FontAttributes.None, string uri = "")
         {
             var label = new Label
             {

@@ -1,0 +1,7 @@
+namespace Peltabex.Parade
+{
+    public interface IFileHelper
+    {
+        string GetLocalFilePath(string filename);
+    }
+}
