@@ -12,7 +12,10 @@ namespace branoRo.Models
             Sponsor = 2,
             Deal = 3,
             Start = 4,
-            End = 5
+            End = 5,
+            EyeContest = 6,
+            Markers = 7,
+            Blocks = 8
         }
     }
 }

@@ -2,6 +2,8 @@ using System;
 using Peltabex.Parade.Droid;
 using System.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Peltabex.Parade.Droid.FileHelper))]
+
 namespace Peltabex.Parade.Droid
 {
     public class FileHelper : IFileHelper

@@ -11,17 +11,12 @@ using Android.Gms.Maps.Model;
 using Peltabex.Parade;
 using Peltabex.Parade.Droid;
 using RendererMap = Peltabex.Parade.Droid.ParadeMapRenderer;
-using branoRo.Models.Enums;
+using static branoRo.Models.Enums;
 
-using Android.Graphics;
-using Android.Text.Style;
-using Android.Graphics.Drawables.Shapes;
-using Android.Graphics.Drawables;
-using Bitmap = Android.Graphics.Bitmap;
 using static Android.Gms.Maps.GoogleMap;
 using Android.App;
 
-[assembly: ExportRenderer(typeof(ParadeMap), typeof(RendererMap))]
+[assembly: ExportRenderer(typeof(ParadeRouteMap), typeof(RendererMap))]
 
 namespace Peltabex.Parade.Droid
 {
@@ -198,9 +193,9 @@ namespace Peltabex.Parade.Droid
                 {
                     case MarkerType.EyeContest:
                         result = BitmapDescriptorFactory.FromResource(Resource.Drawable.marker_eyecontest); break;
-                    case MarkerType.Potty:
+                    case MarkerType.PortaPotty:
                         result = BitmapDescriptorFactory.FromResource(Resource.Drawable.marker_potty); break;
-                    case MarkerType.StartEnd:
+                    case MarkerType.Start: case MarkerType.End:
                         result = BitmapDescriptorFactory.FromResource(Resource.Drawable.marker_startend); break;
                     case MarkerType.Markers:
                         result = BitmapDescriptorFactory.FromResource(2131165536); break;
