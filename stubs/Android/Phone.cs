@@ -500,7 +500,10 @@ namespace PhoneStandIn
             OnScreenMap().SendMapClick(new LatLng(region?.Center.Latitude ?? 0, region?.Center.Longitude ?? 0));
         });
 
-        Android.Gms.Maps.GoogleMap OnScreenMap()
+        /// <summary>
+        /// The native map of the map on screen.
+        /// </summary>
+        public Android.Gms.Maps.GoogleMap OnScreenMap()
         {
             var map = mShownTop == null ? null : Tree(mShownTop).OfType<XMap>().FirstOrDefault(m => m.IsVisible);
             var googleMap = map != null && mRenderers.TryGetValue(map, out var renderer) ? (renderer as MapRenderer)?.GoogleMap : null;
@@ -508,8 +511,11 @@ namespace PhoneStandIn
             return googleMap;
         }
 
+        /// <summary>
+        /// The first marker with the title, or shown as "TITLE | SNIPPET".
+        /// </summary>
         Android.Gms.Maps.Model.Marker FindMarker(string title) =>
-            OnScreenMap().Markers.FirstOrDefault(m => m.Title == title) ?? throw new PhoneException("no marker: " + title);
+            OnScreenMap().Markers.FirstOrDefault(m => m.Title == title || m.Title + " | " + m.Snippet == title) ?? throw new PhoneException("no marker: " + title);
 
         /// <summary>
         /// Runs the input on the main thread, then lets the app settle.

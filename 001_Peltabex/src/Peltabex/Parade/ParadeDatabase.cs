@@ -26,6 +26,7 @@ namespace Peltabex.Parade
 				mDatabase.CreateTable<EventEntry> ();
 				mDatabase.CreateTable<EventEntryDeal>();
 				mDatabase.CreateTable<Marker>();
+				mDatabase.CreateTable<ContestPathPin>();
 				mDatabase.CreateTable<CalendarEvent> ();
 				mDatabase.CreateTable<RssFeedItem> ();
 				// Async connection.
@@ -105,7 +106,7 @@ namespace Peltabex.Parade
 			List<RssFeedItem> feeds = new List<RssFeedItem> ();
 
 			try {
-				feeds = mDatabase.GetAllWithChildren<RssFeedItem> (u => u.RssUrl == url.ToLower());
+				feeds = mDatabase.GetAllWithChildren<RssFeedItem> (u => u.RssUrl == url);
 			} catch (Exception) {
 			}
 
