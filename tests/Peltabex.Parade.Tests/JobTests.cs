@@ -219,5 +219,56 @@ namespace Peltabex.Parade.Tests
             app.Do("back");
             Assert.Contains("Where to Watch and Warm Up", app.Do("tap News"));
         }
+
+        [Fact]
+        public void Map_markers_carry_their_type_icon_and_a_potty_marker_tap_reaches_its_pin_by_snippet()
+        {
+            using var app = new AppSession();
+            app.Do("tap Map");
+            var map = app.Phone.OnScreenMap();
+            Assert.Equal(new[] { (43.162, -77.6043), (43.1536, -77.60455) }, map.Markers.Select(m => (m.Position.Latitude, m.Position.Longitude)));
+            Assert.All(map.Markers, m => Assert.Equal(Droid.Resource.Drawable.marker_startend, m.Icon.ResourceId));
+            app.Do("tap Potties");
+            Assert.All(map.Markers, m => Assert.Equal(Droid.Resource.Drawable.marker_potty, m.Icon.ResourceId));
+            var shelter = map.Markers.Single(m => m.Snippet == "Restrooms at the bus shelter").Position;
+            Assert.Contains(FormattableString.Invariant($"map: centre {shelter.Latitude},{shelter.Longitude} radius 1 mi"), app.Do("marker Porta Potty | Restrooms at the bus shelter"));
+            app.Do("tap Places");
+            Assert.All(map.Markers, m => Assert.Equal(30f, m.Icon.Hue));
+        }
+
+        [Fact]
+        public void Other_home_layouts_and_the_splash_page_open_and_their_buttons_open_pages()
+        {
+            using var app = new AppSession();
+            void Show(Func<Page> page) { app.Phone.Run(() => Xamarin.Forms.Application.Current.MainPage = page()); app.Phone.WaitQuiet(); }
+            Show(() => new NavigationPage(new MainPageGrid()));
+            Assert.True(app.Phone.WaitFor(() => App.Database.GetEvents(Constants.ContestId).Count == 6 && App.Database.GetFeeds(Constants.UrlParadeInfo).Count == 3, TimeSpan.FromSeconds(10)));
+            app.Do("tap [image btn_map.png]");
+            Assert.IsType<MapPage>(app.Page<Page>());
+            Show(() => new NavigationPage(new MainPageVertical()));
+            app.Do("tap Lineup");
+            Assert.IsType<LineUpPage>(app.Page<Page>());
+            Show(() => new NavigationPage(new MainPage()));
+            app.Do("tap Sponsors");
+            Assert.IsType<SponsorMasterPage>(app.Page<Page>());
+            Show(() => new MainPageTabbed());
+            Assert.Contains("Street Closures on Parade Day", app.Screen);
+            Show(() => new SplashPage());
+            Assert.True(app.Phone.WaitFor(() => app.Phone.TopPage is MainPageCarousel, TimeSpan.FromSeconds(10)));
+        }
+
+        [Fact]
+        public void Calendar_view_model_orders_by_start_composes_its_texts_and_filters_by_name()
+        {
+            using var app = new AppSession();
+            var calendar = app.Phone.Run(() => (ViewModel.CalendarEventsViewModel)app.Page<MainPageCarousel>().FindByName<CarouselView>("carCalEvent").BindingContext);
+            Assert.Equal(new[] { "Tree Lighting", "Float Building Open House", "Parade Step-Off", "Cocoa Social", "Band Breakfast", "Awards Ceremony" }, calendar.CalendarEvents.Select(e => e.Name));
+            var cocoa = calendar.CalendarEvents.Single(e => e.Name == "Cocoa Social");
+            Assert.Equal((new DateTime(2026, 12, 20, 14, 0, 0).ToString("h:mmtt") + " City Hall Atrium", "icon_event_day_20_time.png"), (cocoa.ShortDescription, cocoa.ImagePath));
+            app.Phone.Run(() => calendar.FilterCommand.Execute("COCOA"));
+            Assert.Equal(new[] { "Cocoa Social" }, calendar.CalendarEvents.Select(e => e.Name));
+            app.Phone.Run(() => calendar.FilterCommand.Execute(""));
+            Assert.Equal(6, calendar.CalendarEvents.Count);
+        }
     }
 }
