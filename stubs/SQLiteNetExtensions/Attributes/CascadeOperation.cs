@@ -8,7 +8,6 @@ namespace SQLiteNetExtensions.Attributes
     {
         None = 0,
         CascadeRead = 1,
-        CascadeInsert = 2,
-        All = CascadeRead | CascadeInsert
+        CascadeInsert = 2
     }
 }

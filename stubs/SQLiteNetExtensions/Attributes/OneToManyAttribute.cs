@@ -4,7 +4,7 @@ using SQLite;
 namespace SQLiteNetExtensions.Attributes
 {
     /// <summary>
-    /// Marks a List&lt;C&gt; (or C[]) property whose items are the rows of C whose
+    /// Marks a List&lt;C&gt; property whose items are the rows of C whose
     /// [ForeignKey(typeof(Parent))] property equals the parent's primary key.
     /// Derives from IgnoreAttribute so sqlite-net does not map the property as a column.
     /// </summary>
