@@ -37,7 +37,7 @@ namespace PhoneStandIn
         /// <summary>
         /// How long the main thread must have had nothing to do before input counts as done.
         /// </summary>
-        public static TimeSpan QuietSpell { get; set; } = TimeSpan.FromMilliseconds(300);
+        static readonly TimeSpan QuietSpell = TimeSpan.FromMilliseconds(300);
 
         readonly MainLooper mLooper;
         readonly List<Activity> mActivities = new List<Activity>();
@@ -49,8 +49,6 @@ namespace PhoneStandIn
         Page mShownRoot, mShownTop;
 
         public List<Uri> OpenedUris { get; } = new List<Uri>();
-
-        public List<Exception> Errors { get; } = new List<Exception>();
 
         Phone()
         {
@@ -608,7 +606,6 @@ namespace PhoneStandIn
                     }
                     catch (Exception e)
                     {
-                        mPhone.Errors.Add(e);
                         Console.Error.WriteLine("(app error: " + e + ")");
                     }
                     finally
