@@ -169,7 +169,8 @@ namespace Peltabex.Parade.Tests
         public void People_are_grouped_with_a_title_only_where_there_is_one()
         {
             using var app = new AppSession();
-            var lines = Lines(app.Do("tap More")).Length > 0 ? Lines(app.Do("tap People")) : null;
+            app.Do("tap More");
+            var lines = Lines(app.Do("tap People"));
             InOrder(string.Join("\n", lines), "# Grand Marshals", "- Eleanor Whitcombe | Grand Marshal", "# Parade Committee", "- Priya Raman | Committee Chair");
             Assert.Contains("- Tomasz Nowak", lines);
         }
