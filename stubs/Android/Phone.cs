@@ -192,24 +192,14 @@ namespace PhoneStandIn
                 while (top is IPageContainer<Page> container && container.CurrentPage != null)
                     top = container.CurrentPage;
 
-                if (root != mShownRoot)
-                {
-                    var old = mShownRoot;
-                    mShownRoot = root;
-                    mShownTop = top;
-                    old?.SendDisappearing();
-                    Show(top);
-                    root?.SendAppearing();
-                }
-                else if (top != mShownTop)
-                {
-                    var old = mShownTop;
-                    mShownTop = top;
-                    old?.SendDisappearing();
-                    Show(top);
-                    top?.SendAppearing();
-                }
-                else return;
+                if (root == mShownRoot && top == mShownTop) return;
+                var old = root != mShownRoot ? mShownRoot : mShownTop;
+                var appearing = root != mShownRoot ? root : top;
+                mShownRoot = root;
+                mShownTop = top;
+                old?.SendDisappearing();
+                Show(top);
+                appearing?.SendAppearing();
             }
         }
 
@@ -494,20 +484,18 @@ namespace PhoneStandIn
 
         public void MapTap() => Act(() =>
         {
-            var region = ((XMap)mRenderers.First(r => r.Value.Element is XMap map && Tree(mShownTop).Contains(map)).Key).LastMoveToRegion;
+            var region = MapOnScreen().LastMoveToRegion;
             OnScreenMap().SendMapClick(new LatLng(region?.Center.Latitude ?? 0, region?.Center.Longitude ?? 0));
         });
 
         /// <summary>
         /// The native map of the map on screen.
         /// </summary>
-        public Android.Gms.Maps.GoogleMap OnScreenMap()
-        {
-            var map = mShownTop == null ? null : Tree(mShownTop).OfType<XMap>().FirstOrDefault(m => m.IsVisible);
-            var googleMap = map != null && mRenderers.TryGetValue(map, out var renderer) ? (renderer as MapRenderer)?.GoogleMap : null;
-            if (googleMap == null) throw new PhoneException("no map on screen");
-            return googleMap;
-        }
+        public Android.Gms.Maps.GoogleMap OnScreenMap() =>
+            (mRenderers[MapOnScreen()] as MapRenderer)?.GoogleMap ?? throw new PhoneException("no map on screen");
+
+        XMap MapOnScreen() =>
+            (mShownTop == null ? null : Tree(mShownTop).OfType<XMap>().FirstOrDefault(m => m.IsVisible && mRenderers.ContainsKey(m))) ?? throw new PhoneException("no map on screen");
 
         /// <summary>
         /// The first marker with the title, or shown as "TITLE | SNIPPET".
