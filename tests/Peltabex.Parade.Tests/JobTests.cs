@@ -201,9 +201,12 @@ namespace Peltabex.Parade.Tests
         }
 
         [Fact]
-        public void Line_up_events_and_news_show_offline_once_a_refresh_stored_them()
+        public void Line_up_events_news_and_the_route_show_offline_once_a_refresh_stored_them()
         {
             using var app = new AppSession();
+            app.Do("pull");
+            app.Do("tap Map");
+            app.Do("back");
             app.Do("tap Line-up");
             app.Do("tap More");
             app.Do("tap Events");
@@ -214,6 +217,9 @@ namespace Peltabex.Parade.Tests
             app.StopServer();
             app.Launch();
             Assert.Contains("| Parade Route Announced |", app.Screen);
+            Assert.Contains("line: 6 points", app.Do("tap Map"));
+            app.Do("back");
+            InOrder(app.Do("pull"), News);
             Assert.Contains("Toy Workshop Float", app.Do("tap Line-up"));
             app.Do("tap More");
             Assert.Contains("Awards Ceremony", app.Do("tap Events"));

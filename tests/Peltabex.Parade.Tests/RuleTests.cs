@@ -94,7 +94,7 @@ namespace Peltabex.Parade.Tests
         }
 
         [Fact]
-        public async Task FeedService_parses_the_items_in_order_and_a_failed_download_gives_an_empty_list()
+        public async Task FeedService_parses_the_items_in_order_and_a_failed_download_gives_null()
         {
             using var server = ParadeService.Start(0, Path.Combine(AppContext.BaseDirectory, "data"));
             ServerSetting.Apply(server.Url);
@@ -105,7 +105,7 @@ namespace Peltabex.Parade.Tests
             Assert.Equal("Street Closures on Parade Day", items[1].Title);
             Assert.Equal(new[] { "https://events-portal.example/images/parade-route.png", null, null }, items.Select(i => i.Image));
             Assert.All(items, i => Assert.Equal(Constants.UrlParadeInfo, i.RssUrl));
-            Assert.Empty(await new FeedService().GetFeedItemsAsync(server.Url + "/News/rss/category/1335/missing"));
+            Assert.Null(await new FeedService().GetFeedItemsAsync(server.Url + "/News/rss/category/1335/missing"));
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Peltabex.Parade
 
         public async Task<List<ContestPathPin>> GetPinsAsync(string id)
         {
-            var pins = new List<ContestPathPin>();
+            List<ContestPathPin> pins = null;
 
             var uri = new Uri(string.Format(Constants.UrlRoutePins, id.ToString()));
             try

@@ -22,8 +22,8 @@ namespace Peltabex.Parade
 		{
 			FeedItemsList = new List<RssFeedItem>();
 			_client = new HttpClient ();
-			// Responses over 256000 bytes throw, and the catch below turns that into an empty
-			// result.
+			// Responses over 256000 bytes throw, and the URL overload's catch turns that into a
+			// null result.
 			_client.MaxResponseContentBufferSize = 256000; 
 		}
 
@@ -48,6 +48,7 @@ namespace Peltabex.Parade
 			}
 			catch (Exception ex) {
 				Debug.WriteLine (@"ERROR {0}", ex.Message);	
+				temp = null;
 			}
 			return temp;
 		}
