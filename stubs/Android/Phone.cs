@@ -525,7 +525,7 @@ namespace PhoneStandIn
             readonly Thread mThread;
             readonly Phone mPhone;
             readonly Stopwatch mSinceLast = Stopwatch.StartNew();
-            int mBusy;
+            int mBusy, mPending;
 
             public MainLooper(Phone phone)
             {
@@ -569,13 +569,25 @@ namespace PhoneStandIn
 
             public override SynchronizationContext CreateCopy() => this;
 
+            // An async void handler started here (a page's OnAppearing, a refresh) is busy until it ends.
+            public override void OperationStarted() { lock (mSinceLast) mPending++; }
+
+            public override void OperationCompleted()
+            {
+                lock (mSinceLast)
+                {
+                    mPending--;
+                    mSinceLast.Restart();
+                }
+            }
+
             public void WaitQuiet(TimeSpan spell)
             {
                 while (true)
                 {
                     Thread.Sleep(20);
                     lock (mSinceLast)
-                        if (mQueue.Count == 0 && mBusy == 0 && mSinceLast.Elapsed >= spell) return;
+                        if (mQueue.Count == 0 && mBusy == 0 && mPending == 0 && mSinceLast.Elapsed >= spell) return;
                 }
             }
 

@@ -34,6 +34,11 @@ namespace Peltabex.Parade.Tests
 
         public void StopServer() => Server.Dispose();
 
+        /// <summary>
+        /// Changes what the service serves from one of its data files.
+        /// </summary>
+        public void EditData(string file, Func<string, string> change) => File.WriteAllText(Path.Combine(DataDir, file), change(File.ReadAllText(Path.Combine(DataDir, file))));
+
         public Phone Launch()
         {
             foreach (var field in typeof(App).GetFields(BindingFlags.NonPublic | BindingFlags.Static))

@@ -1,7 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using Android.Content.PM;
+using ParadeDevice;
 using Plugin.Permissions;
 using Xamarin.Forms;
 using Xunit;
@@ -14,6 +19,8 @@ namespace Peltabex.Parade.Tests
     public class JobTests
     {
         static readonly string[] News = { "Parade Route Announced", "Street Closures on Parade Day", "Where to Watch and Warm Up" };
+
+        static readonly string Sponsors = "event/" + Constants.SponsorsId + ".json";
 
         static string[] Lines(string screen) => screen.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
 
@@ -80,6 +87,14 @@ namespace Peltabex.Parade.Tests
             using var app = new AppSession();
             InOrder(app.Do("tap Line-up"), "# Floats", "- 1 | Toy Workshop Float", "- 2 | Snow Queen Float", "- 3 | Gingerbread Village Float",
                     "# Marching Bands", "- 1 | Fire Department Pipes and Drums", "- 2 | University Pep Band", "- 3 | Eastside High School Band");
+            var slow = new TcpListener(IPAddress.Loopback, 0);
+            slow.Start();
+            ServerSetting.Apply("http://127.0.0.1:" + ((IPEndPoint)slow.LocalEndpoint).Port);
+            var pulling = Task.Run(() => app.Do("pull"));
+            Assert.True(SpinWait.SpinUntil(slow.Pending, TimeSpan.FromSeconds(10)));
+            Assert.True(Task.Run(() => app.Page<Page>()).Wait(TimeSpan.FromSeconds(5)), "the main thread waits on the service");
+            slow.Stop();
+            Assert.Contains("Toy Workshop Float", pulling.Result);
         }
 
         [Fact]
@@ -87,6 +102,11 @@ namespace Peltabex.Parade.Tests
         {
             using var app = new AppSession();
             InOrder(app.Do("tap Deals"), "- [image] | Harbor Street Bakery | Free Cookie", "Half-Price Hot Cocoa", "- [image] | Genesee Valley Bank | No-Fee", "- [image] | Maple Leaf Diner | Kids Eat Free");
+            app.EditData(Sponsors, json => json.Replace("AAHGAPGwjmMQAAAAAElFTkSuQmCC", "AAHGAPGwjmMQAAAAAElFTkSuQmCC!"));
+            app.Do("tap More");
+            app.Do("tap Sponsors");
+            app.Do("pull");
+            InOrder(app.Do("tap Deals"), "Free Cookie", "Half-Price Hot Cocoa", "No-Fee Holiday Savings", "Kids Eat Free");
             var screen = app.Do("tap Kids Eat Free");
             Assert.StartsWith("== Parade Sponsor Detail ==", screen);
             Assert.Contains("Maple Leaf Diner", screen);
@@ -163,6 +183,9 @@ namespace Peltabex.Parade.Tests
             app.Do("tap More");
             InOrder(app.Do("tap Sponsors"), "# Platinum Sponsors", "- Genesee Valley Bank", "- Maple Leaf Diner", "# Gold Sponsors", "- Harbor Street Bakery", "- Lakeview Hardware");
             InOrder(app.Do("tap Lakeview Hardware"), "== Parade Sponsor Detail ==", "Lakeview Hardware", "585-555-0102", "store@lakeviewhardware.example", "http://lakeviewhardware.example");
+            app.EditData(Sponsors, json => json.Replace("\"Fax\": \"585-555-9999\"", "\"Fax\": null"));
+            app.Do("back");
+            InOrder(app.Do("pull"), "# Platinum Sponsors", "- Genesee Valley Bank", "- Maple Leaf Diner", "# Gold Sponsors", "- Harbor Street Bakery", "- Lakeview Hardware");
         }
 
         [Fact]
@@ -198,6 +221,11 @@ namespace Peltabex.Parade.Tests
             app.Do("tap info@geneseevalleybank.example");
             Assert.Contains("(opened http://geneseevalleybank.example/)", app.Do("tap http://geneseevalleybank.example"));
             Assert.Equal(new[] { "tel:585-555-0104", "mailto:info@geneseevalleybank.example", "http://geneseevalleybank.example/" }, app.Phone.OpenedUris.Select(u => u.ToString()));
+            app.EditData(Sponsors, json => json.Replace("http://mapleleafdiner.example", "www.mapleleafdiner.example"));
+            app.Do("back");
+            app.Do("pull");
+            app.Do("tap Maple Leaf Diner");
+            Assert.Contains("(opened http://www.mapleleafdiner.example/)", app.Do("tap www.mapleleafdiner.example"));
         }
 
         [Fact]
@@ -269,13 +297,14 @@ namespace Peltabex.Parade.Tests
         {
             using var app = new AppSession();
             var calendar = app.Phone.Run(() => (ViewModel.CalendarEventsViewModel)app.Page<MainPageCarousel>().FindByName<CarouselView>("carCalEvent").BindingContext);
-            Assert.Equal(new[] { "Tree Lighting", "Float Building Open House", "Parade Step-Off", "Cocoa Social", "Band Breakfast", "Awards Ceremony" }, calendar.CalendarEvents.Select(e => e.Name));
+            var byDate = new[] { "Tree Lighting", "Float Building Open House", "Parade Step-Off", "Cocoa Social", "Band Breakfast", "Awards Ceremony" };
+            Assert.Equal(byDate, calendar.CalendarEvents.Select(e => e.Name));
             var cocoa = calendar.CalendarEvents.Single(e => e.Name == "Cocoa Social");
             Assert.Equal((new DateTime(2026, 12, 20, 14, 0, 0).ToString("h:mmtt") + " City Hall Atrium", "icon_event_day_20_time.png"), (cocoa.ShortDescription, cocoa.ImagePath));
             app.Phone.Run(() => calendar.FilterCommand.Execute("COCOA"));
             Assert.Equal(new[] { "Cocoa Social" }, calendar.CalendarEvents.Select(e => e.Name));
             app.Phone.Run(() => calendar.FilterCommand.Execute(""));
-            Assert.Equal(6, calendar.CalendarEvents.Count);
+            Assert.Equal(byDate, calendar.CalendarEvents.Select(e => e.Name));
         }
     }
 }

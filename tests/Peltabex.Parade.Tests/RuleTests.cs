@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using branoRo.Models;
 using ParadeDevice;
@@ -91,6 +92,19 @@ namespace Peltabex.Parade.Tests
             Assert.Equal("C", await get(false));
             web.Gives = null;
             Assert.Equal("C", await get(false));
+        }
+
+        [Fact]
+        public async Task Base64ToImage_gives_each_load_of_the_image_a_fresh_stream()
+        {
+            var source = (Xamarin.Forms.StreamImageSource)Convert.ToBase64String(new byte[] { 1, 2, 3 }).Base64ToImage().Source;
+            for (var load = 0; load < 2; load++)
+            {
+                using var stream = await source.Stream(CancellationToken.None);
+                var read = new MemoryStream();
+                stream.CopyTo(read);
+                Assert.Equal(new byte[] { 1, 2, 3 }, read.ToArray());
+            }
         }
 
         [Fact]

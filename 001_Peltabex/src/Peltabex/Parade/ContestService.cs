@@ -31,7 +31,7 @@ namespace Peltabex.Parade
             var uri = string.Format(Constants.UrlLineup, eventId);
             try
             {
-                var response = Task.Run(() => client.GetAsync(uri)).Result;
+                var response = await client.GetAsync(uri);
                 if (response.IsSuccessStatusCode)
                 {
                     var content = await response.Content.ReadAsStringAsync();

@@ -22,13 +22,6 @@ namespace Peltabex.Parade
         {
             get
             {
-                var e = Task.Run(() =>
-                {
-                    return App.ContestManager.GetCalendarEvents(Constants.ContestId, !IsRefreshing);
-                });
-
-                mCalendarEvents = e.Result;
-
                 return mCalendarEvents;
             }
             set { mCalendarEvents = value; }
@@ -50,15 +43,16 @@ namespace Peltabex.Parade
             lstView.IsGroupingEnabled = true;
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             base.OnAppearing();
 
-            LoadPage();
+            await LoadPage();
         }
 
-        private void LoadPage()
+        private async Task LoadPage()
         {
+            mCalendarEvents = await App.ContestManager.GetCalendarEvents(Constants.ContestId, !IsRefreshing);
             GroupedItems.Clear();
 
             try
@@ -139,13 +133,13 @@ namespace Peltabex.Parade
             }
         }
 
-        protected void OnRefreshing(object sender, EventArgs e)
+        protected async void OnRefreshing(object sender, EventArgs e)
         {
             if (!IsRefreshing)
             {
                 IsRefreshing = true;
                 mCalendarEvents = null;
-                LoadPage();
+                await LoadPage();
                 lstView.EndRefresh();
                 IsRefreshing = false;
             }

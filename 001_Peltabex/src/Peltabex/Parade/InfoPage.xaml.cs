@@ -17,7 +17,6 @@ namespace Peltabex.Parade
         {
             get
             {
-                mItems = Task.Run(() => { return App.FeedManager.GetFeedsAsync(Constants.UrlParadeInfo, !IsRefreshing); }).Result;
                 return mItems;
             }
             set { mItems = value; }
@@ -31,14 +30,15 @@ namespace Peltabex.Parade
             Title = "Parade Information";
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             base.OnAppearing();
-            LoadPage();
+            await LoadPage();
         }
 
-        private void LoadPage()
+        private async Task LoadPage()
         {
+            mItems = await App.FeedManager.GetFeedsAsync(Constants.UrlParadeInfo, !IsRefreshing);
             if (Items != null)
             {
                 lstView.ItemsSource = GroupedItems;
@@ -83,13 +83,13 @@ namespace Peltabex.Parade
             await Navigation.PushAsync(new FlyoutPage());
         }
 
-        protected void OnRefreshing(object sender, EventArgs e)
+        protected async void OnRefreshing(object sender, EventArgs e)
         {
             if (!IsRefreshing)
             {
                 IsRefreshing = true;
                 mItems = null;
-                LoadPage();
+                await LoadPage();
                 lstView.EndRefresh();
                 IsRefreshing = false;
             }

@@ -29,8 +29,6 @@ namespace Peltabex.Parade
         {
             get
             {
-                mEvent = Task.Run(() => App.ContestManager.GetEventAsync(Constants.ContestId, !IsRefreshing)).Result;
-
                 return mEvent;
             }
             set
@@ -41,14 +39,15 @@ namespace Peltabex.Parade
         }
 
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             base.OnAppearing();
-            LoadPage();
+            await LoadPage();
         }
 
-        private void LoadPage()
+        private async Task LoadPage()
         {
+            mEvent = await App.ContestManager.GetEventAsync(Constants.ContestId, !IsRefreshing);
             GroupedItems.Clear();
 
             try
@@ -61,12 +60,12 @@ namespace Peltabex.Parade
                     {
                         var entries = (from o in g.EventEntries orderby o.Position ascending select o).ToList();
 
-                        var grp = new LineupGroup(g.Name.Trim(), g.Name.Trim(), g.Description.Trim(), g.Manager.Trim(), g.Location.Trim());
+                        var grp = new LineupGroup(g.Name?.Trim(), g.Name?.Trim(), g.Description?.Trim(), g.Manager?.Trim(), g.Location?.Trim());
                         foreach (var e in entries.ToList())
                         {
                             var img = Utilities.Base64ToImage(e.Logo);
 
-                            grp.Add(new LineupModel(e.Name.Trim(), e.Position, e.Description.Trim(), e.ShortDescription.Trim(), img?.Source));
+                            grp.Add(new LineupModel(e.Name?.Trim(), e.Position, e.Description?.Trim(), e.ShortDescription?.Trim(), img?.Source));
                         }
 
                         GroupedItems.Add(grp);
@@ -95,7 +94,7 @@ namespace Peltabex.Parade
 			var item = (LineupModel)e.Item;
 		}
 
-        protected void OnRefreshing(object sender, EventArgs e)
+        protected async void OnRefreshing(object sender, EventArgs e)
         {
             if (IsRefreshing == false)
             {
@@ -104,7 +103,7 @@ namespace Peltabex.Parade
                 mEvent = null;
 
 
-                LoadPage();
+                await LoadPage();
 
                 lstView.EndRefresh();
                 IsRefreshing = false;

@@ -165,13 +165,13 @@ namespace Peltabex.Parade
                 await Navigation.PushAsync(detPage);
         }
 
-        protected void OnRefreshing(object sender, EventArgs e)
+        protected async void OnRefreshing(object sender, EventArgs e)
         {
             if (!IsNewsRefreshing)
             {
                 IsNewsRefreshing = true;
                 lsNews.ItemsSource = null;
-                lsNews.ItemsSource = Task.Run(() => App.FeedManager.GetFeedsAsync(Constants.UrlParadeInfo, !IsNewsRefreshing)).Result;
+                lsNews.ItemsSource = await App.FeedManager.GetFeedsAsync(Constants.UrlParadeInfo, !IsNewsRefreshing);
                 lsNews.EndRefresh();
                 IsNewsRefreshing = false;
             }

@@ -16,9 +16,6 @@ namespace Peltabex.Parade
         private Event Event
         {
             get {
-                // Every read of this property fetches again and blocks until the fetch ends. The
-                // second argument is false only while a pull-to-refresh is running.
-                mEvent = Task.Run (() => App.ContestManager.GetEventAsync (Constants.PeopleId, !IsRefreshing)).Result;
                 return mEvent;
             }
             set {
@@ -41,27 +38,28 @@ namespace Peltabex.Parade
             lstView.IsGroupingEnabled = true;
         }
 
-        protected override void OnAppearing ()
+        protected override async void OnAppearing ()
         {
             base.OnAppearing ();
-            LoadPage ();
+            await LoadPage ();
         }
 
         ObservableCollection<PersonGroup> GroupedItems = new ObservableCollection<PersonGroup> ();
-        void LoadPage ()
+        async Task LoadPage ()
         {
+            // The second argument is false only while a pull-to-refresh is running.
+            mEvent = await App.ContestManager.GetEventAsync (Constants.PeopleId, !IsRefreshing);
             // Clearing first means a failed fetch leaves an empty list rather than stale groups.
             GroupedItems.Clear ();
 
             try {
                 if (Event != null) {
-                    // This uses mEvent rather than Event so the fetch above is not repeated.
                     foreach (var g in mEvent.EventGroups.OrderBy (o => o.Position).ToList ()) {
                         var entries = g.EventEntries.OrderBy (o => o.Position).ToList ();
                         var personGroup = new PersonGroup (g.Name, g.Location);
                         foreach (var e in entries) {
 
-                            personGroup.Add (new PersonModel (e.Name.Trim (), e.Title.Trim (), e.Description.Trim (), e.ShortDescription.Trim (),
+                            personGroup.Add (new PersonModel (e.Name?.Trim (), e.Title?.Trim (), e.Description?.Trim (), e.ShortDescription?.Trim (),
                                 Utilities.Base64ToImage (e.Logo)?.Source));
                         }                   
                         GroupedItems.Add (personGroup);
@@ -85,7 +83,7 @@ namespace Peltabex.Parade
             var item = (PersonModel)e.Item;
         }
 
-        protected void OnRefreshing (object sender, EventArgs e)
+        protected async void OnRefreshing (object sender, EventArgs e)
         {
             if (IsRefreshing)
                 return;
@@ -93,7 +91,7 @@ namespace Peltabex.Parade
             // This must be set before LoadPage so the fetch sees a refresh in progress.
             IsRefreshing = true;
             mEvent = null;
-            LoadPage ();
+            await LoadPage ();
             // This stops the pull-to-refresh spinner.
             lstView.EndRefresh ();
             IsRefreshing = false;

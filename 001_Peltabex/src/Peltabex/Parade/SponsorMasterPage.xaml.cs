@@ -29,10 +29,6 @@ namespace Peltabex.Parade
         {
             get
             {
-                mEvent =Task.Run<branoRo.Models.Event> ( () => {
-                    return App.ContestManager.GetEventAsync(Constants.SponsorsId, !IsRefreshing);
-                }).Result;
-                
                 return mEvent;
 
             }
@@ -60,14 +56,15 @@ namespace Peltabex.Parade
 
 
         #region METHODS
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             base.OnAppearing();
-            LoadPage();
+            await LoadPage();
         }
 
-        private void LoadPage()
+        private async Task LoadPage()
         {
+            mEvent = await App.ContestManager.GetEventAsync(Constants.SponsorsId, !IsRefreshing);
             GroupedItems.Clear();
 
             try
@@ -82,7 +79,7 @@ namespace Peltabex.Parade
 
                         foreach (branoRo.Models.EventEntry act in oes)
                         {
-                            sg.Add(new SponsorModel(act.Id.ToString(), act.Name.Trim(), act.Description.Trim(), act.ShortDescription.Trim(), act.Address.Trim(), act.Website.Trim(), act.Email.Trim(), act.Phone.Trim(),act.Fax.Trim(), act.Postal.Trim(),act.Unit.Trim(), act.Street.Trim(), act.City.Trim(), act.Region.Trim(), act.Country.Trim(), Utilities.Base64ToImage(act.Logo)?.Source));
+                            sg.Add(new SponsorModel(act.Id.ToString(), act.Name?.Trim(), act.Description?.Trim(), act.ShortDescription?.Trim(), act.Address?.Trim(), act.Website?.Trim(), act.Email?.Trim(), act.Phone?.Trim(),act.Fax?.Trim(), act.Postal?.Trim(),act.Unit?.Trim(), act.Street?.Trim(), act.City?.Trim(), act.Region?.Trim(), act.Country?.Trim(), Utilities.Base64ToImage(act.Logo)?.Source));
                         }
 
                         GroupedItems.Add(sg);
@@ -137,7 +134,7 @@ namespace Peltabex.Parade
             }
         }
 
-        protected void OnRefreshing(object sender, EventArgs e)
+        protected async void OnRefreshing(object sender, EventArgs e)
         {
             if (IsRefreshing == true) return;
 
@@ -146,7 +143,7 @@ namespace Peltabex.Parade
 
                 this.mEvent = null;
 
-                LoadPage();
+                await LoadPage();
 
             lstView.EndRefresh();
 

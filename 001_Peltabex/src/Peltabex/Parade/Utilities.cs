@@ -22,10 +22,9 @@ namespace Peltabex.Parade
                 if (!string.IsNullOrWhiteSpace(base64String))
                 {
                     var bytes = Convert.FromBase64String(base64String);
-                    Stream stream = new MemoryStream(bytes);
                     image = new Image
                     {
-                        Source = ImageSource.FromStream(() => stream)
+                        Source = ImageSource.FromStream(() => new MemoryStream(bytes))
                     };
                 }
             }
@@ -61,7 +60,7 @@ namespace Peltabex.Parade
             {
                 label.GestureRecognizers.Add(new TapGestureRecognizer
                 {
-                    Command = new Command(() => Device.OpenUri(new Uri(uri)))
+                    Command = new Command(() => Device.OpenUri(Uri.TryCreate(uri, UriKind.Absolute, out var link) ? link : new Uri("http://" + uri)))
                 });
             }
 

@@ -97,7 +97,7 @@ namespace Peltabex.Parade.ViewModel
                     CalendarEvents.Remove(item);
                 }
                 else if (!CalendarEvents.Contains(item))
-                    CalendarEvents.Add(item);
+                    CalendarEvents.Insert(list.IndexOf(item), item);
             }
         }
         private void ItemChanged(CalendarEvent item)

@@ -60,7 +60,7 @@ namespace Peltabex.Parade.ViewModel
                                             Title = ee.Title,
                                             Description = ee.Description,
                                             Image = ee.Image,
-                                            ImgSource = String.IsNullOrEmpty(ee.Image) ? null : Utilities.Base64ToImage(ee.Image).Source
+                                            ImgSource = String.IsNullOrEmpty(ee.Image) ? null : Utilities.Base64ToImage(ee.Image)?.Source
                                         });
                             }
                         }
@@ -70,8 +70,8 @@ namespace Peltabex.Parade.ViewModel
             catch (Exception)
             {
             }
-            // This is built outside the try, so Deals is never null. A throw, for example from
-            // image decoding, stops loading but keeps the deals added so far.
+            // This is built outside the try, so Deals is never null. A throw stops loading but
+            // keeps the deals added so far; an image that fails to decode leaves its deal without one.
             Deals = new ObservableCollection<Deal>(dealSource);
         }
         private void FilterItems(string filter)
@@ -86,7 +86,7 @@ namespace Peltabex.Parade.ViewModel
                     Deals.Remove(item);
                 }
                 else if (!Deals.Contains(item))
-                    Deals.Add(item);
+                    Deals.Insert(list.IndexOf(item), item);
             }
         }
 
