@@ -177,19 +177,25 @@ namespace Peltabex.Parade.Droid
 			public const int icon_home32 = 0x7F020034;
 			
 			// aapt resource value: 0x7F020035
-			public const int marker_eyecontest = 0x7F020035;
+			public const int marker_blocks = 0x7F020035;
 			
 			// aapt resource value: 0x7F020036
-			public const int marker_potty = 0x7F020036;
+			public const int marker_eyecontest = 0x7F020036;
 			
 			// aapt resource value: 0x7F020037
-			public const int marker_startend = 0x7F020037;
+			public const int marker_markers = 0x7F020037;
 			
 			// aapt resource value: 0x7F020038
-			public const int no_image = 0x7F020038;
+			public const int marker_potty = 0x7F020038;
 			
 			// aapt resource value: 0x7F020039
-			public const int parade_sponsor_logo = 0x7F020039;
+			public const int marker_startend = 0x7F020039;
+			
+			// aapt resource value: 0x7F02003A
+			public const int no_image = 0x7F02003A;
+			
+			// aapt resource value: 0x7F02003B
+			public const int parade_sponsor_logo = 0x7F02003B;
 			
 			private Drawable()
 			{

@@ -38,7 +38,7 @@ namespace Peltabex.Parade.Droid
 
         /// <summary>
         /// NativeMap exists only from here on, so event handlers are attached here; UI settings
-        /// copy the Forms map's flags.
+        /// copy the Forms map's flags, and what the Forms map already holds is drawn.
         /// </summary>
         protected override void OnMapReady(GoogleMap googleMap)
         {
@@ -57,6 +57,11 @@ namespace Peltabex.Parade.Droid
 
               googleMap.UiSettings.CompassEnabled = true;
               googleMap.UiSettings.MapToolbarEnabled = true;
+
+                // Lines and markers set before the map was ready are drawn now.
+                UpdateParadeRoute();
+                UpdateLineup();
+                UpdateMarkers(mMap.Markers);
             }
             catch (Exception ex)
             {
@@ -198,9 +203,9 @@ namespace Peltabex.Parade.Droid
                     case MarkerType.Start: case MarkerType.End:
                         result = BitmapDescriptorFactory.FromResource(Resource.Drawable.marker_startend); break;
                     case MarkerType.Markers:
-                        result = BitmapDescriptorFactory.FromResource(2131165536); break;
+                        result = BitmapDescriptorFactory.FromResource(Resource.Drawable.marker_markers); break;
                     case MarkerType.Blocks:
-                        result = BitmapDescriptorFactory.FromResource(2131165503); break;
+                        result = BitmapDescriptorFactory.FromResource(Resource.Drawable.marker_blocks); break;
                     default:
                         if (paradePin.MarkerColor > 0) { result = BitmapDescriptorFactory.DefaultMarker(paradePin.MarkerColor); }
                         break;
@@ -274,7 +279,7 @@ namespace Peltabex.Parade.Droid
         {
             base.OnElementPropertyChanged(sender, e);
 
-            if ((Element == null) || (Control == null )) { return;  }
+            if ((Element == null) || (Control == null ) || (NativeMap == null)) { return;  }
 
             // Property names must match those raised by ParadeRouteMap exactly.
             if (e.PropertyName == "RouteCoordinates")
