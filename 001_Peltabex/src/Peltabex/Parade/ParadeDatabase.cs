@@ -116,8 +116,10 @@ namespace Peltabex.Parade
 		public void SaveFeeds(List<RssFeedItem> feeds)
 		{
 			try {
-				mDatabase.DeleteAll <RssFeedItem> ();
-				mDatabase.InsertOrReplaceAllWithChildren (feeds, true);
+				mDatabase.RunInTransaction (() => {
+					mDatabase.DeleteAll <RssFeedItem> ();
+					mDatabase.InsertOrReplaceAllWithChildren (feeds, true);
+				});
 			} catch (Exception) {
 			}
 		}
@@ -136,8 +138,10 @@ namespace Peltabex.Parade
 		public void SavePathPins(List<ContestPathPin> pathPins)
 		{
 			try {
-				mDatabase.DeleteAll <ContestPathPin> ();
-				mDatabase.InsertOrReplaceAllWithChildren (pathPins, true);
+				mDatabase.RunInTransaction (() => {
+					mDatabase.DeleteAll <ContestPathPin> ();
+					mDatabase.InsertOrReplaceAllWithChildren (pathPins, true);
+				});
 			} catch (Exception) {
 			}
 		}
@@ -156,8 +160,10 @@ namespace Peltabex.Parade
 		public void SaveMarkers(List<Marker> markers)
 		{
 			try {
-				mDatabase.DeleteAll <Marker> ();
-				mDatabase.InsertOrReplaceAllWithChildren (markers, true);
+				mDatabase.RunInTransaction (() => {
+					mDatabase.DeleteAll <Marker> ();
+					mDatabase.InsertOrReplaceAllWithChildren (markers, true);
+				});
 			} catch(Exception) {
 			}
 		}
@@ -176,8 +182,10 @@ namespace Peltabex.Parade
 		public void SaveEvents(List<CalendarEvent> calenderEvents)
 		{
 			try {
-				mDatabase.DeleteAll <CalendarEvent> ();
-				mDatabase.InsertOrReplaceAllWithChildren (calenderEvents, true);
+				mDatabase.RunInTransaction (() => {
+					mDatabase.DeleteAll <CalendarEvent> ();
+					mDatabase.InsertOrReplaceAllWithChildren (calenderEvents, true);
+				});
 			} catch (Exception) {
 			}
 		}
