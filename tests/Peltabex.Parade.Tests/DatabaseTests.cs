@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using branoRo.Models;
+using Peltabex.Parade.Models;
 using Peltabex.Parade;
 using Xunit;
 
@@ -44,6 +46,24 @@ namespace Peltabex.Parade.Tests
             var deal = gold.EventEntries.Single(e => e.Id == 10).EventEntryDeals.Single();
             Assert.Equal(("Cookie", id, 10), (deal.Title, deal.EventId, deal.EventEntryId));
             Assert.Null(database.GetEvent(Guid.NewGuid()));
+        }
+
+        [Fact]
+        public void Lists_saved_at_once_from_several_threads_all_land()
+        {
+            var database = NewDatabase();
+            for (var count = 1; count <= 30; count++)
+            {
+                var items = Enumerable.Range(0, count).ToList();
+                Parallel.Invoke(
+                    () => database.SaveFeeds(items.Select(i => new RssFeedItem { Id = i, RssUrl = "feed" }).ToList()),
+                    () => database.SavePathPins(items.Select(i => new ContestPathPin { Id = "pin" + i, ContestRoutePathId = "route" }).ToList()),
+                    () => database.SaveMarkers(items.Select(i => new Marker { Id = i, MarkerType = Enums.MarkerType.PortaPotty }).ToList()),
+                    () => database.SaveEvents(items.Select(i => new CalendarEvent { Id = Guid.NewGuid(), ContestId = "contest" }).ToList()));
+
+                Assert.Equal(new[] { count, count, count, count }, new[] { database.GetFeeds("feed").Count, database.GetPathPins("route").Count,
+                    database.GetMarkers(Enums.MarkerType.PortaPotty).Count, database.GetEvents("contest").Count });
+            }
         }
     }
 }

@@ -62,7 +62,7 @@ namespace Peltabex.Parade
 					}
 				}
 
-				mDatabase.InsertOrReplaceWithChildren (theEvent, true);
+				lock (mDatabase) mDatabase.InsertOrReplaceWithChildren (theEvent, true);
 			} catch (Exception) {
 			}
 		}
@@ -116,7 +116,7 @@ namespace Peltabex.Parade
 		public void SaveFeeds(List<RssFeedItem> feeds)
 		{
 			try {
-				mDatabase.RunInTransaction (() => {
+				lock (mDatabase) mDatabase.RunInTransaction (() => {
 					mDatabase.DeleteAll <RssFeedItem> ();
 					mDatabase.InsertOrReplaceAllWithChildren (feeds, true);
 				});
@@ -138,7 +138,7 @@ namespace Peltabex.Parade
 		public void SavePathPins(List<ContestPathPin> pathPins)
 		{
 			try {
-				mDatabase.RunInTransaction (() => {
+				lock (mDatabase) mDatabase.RunInTransaction (() => {
 					mDatabase.DeleteAll <ContestPathPin> ();
 					mDatabase.InsertOrReplaceAllWithChildren (pathPins, true);
 				});
@@ -160,7 +160,7 @@ namespace Peltabex.Parade
 		public void SaveMarkers(List<Marker> markers)
 		{
 			try {
-				mDatabase.RunInTransaction (() => {
+				lock (mDatabase) mDatabase.RunInTransaction (() => {
 					mDatabase.DeleteAll <Marker> ();
 					mDatabase.InsertOrReplaceAllWithChildren (markers, true);
 				});
@@ -182,7 +182,7 @@ namespace Peltabex.Parade
 		public void SaveEvents(List<CalendarEvent> calenderEvents)
 		{
 			try {
-				mDatabase.RunInTransaction (() => {
+				lock (mDatabase) mDatabase.RunInTransaction (() => {
 					mDatabase.DeleteAll <CalendarEvent> ();
 					mDatabase.InsertOrReplaceAllWithChildren (calenderEvents, true);
 				});
