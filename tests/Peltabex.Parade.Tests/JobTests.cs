@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -57,8 +56,7 @@ namespace Peltabex.Parade.Tests
         public void Pulling_the_home_news_shows_what_the_feed_serves_now()
         {
             using var app = new AppSession();
-            var feed = Path.Combine(app.DataDir, "feed/News/rss/category/1335/parade-information.xml");
-            File.WriteAllText(feed, File.ReadAllText(feed).Replace("Where to Watch and Warm Up", "Parade Moved Indoors"));
+            app.EditData("feed/News/rss/category/1335/parade-information.xml", xml => xml.Replace("Where to Watch and Warm Up", "Parade Moved Indoors"));
             Assert.Contains("- Parade Moved Indoors", app.Do("pull"));
         }
 
