@@ -31,7 +31,7 @@ namespace Peltabex.Parade
 
         public static string RoutePinsId = @"b500774a-2f8b-414b-beaa-594c65dfaf2a".ToLower();
         public static string LineupPinsId = @"9f3280e2-78a1-4c47-8706-0d592df44f3b".ToLower();
-        public static string PortPottyMarkersId = @"ae5a6a4b-f111-4544-a337-fa3a448b9ea7".ToLower();
+        public static string PortaPottyMarkersId = @"ae5a6a4b-f111-4544-a337-fa3a448b9ea7".ToLower();
 
         /// <summary>
         /// Static fields initialize in text order. Moving this above ContestId would pass null to

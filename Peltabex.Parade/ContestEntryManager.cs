@@ -131,7 +131,7 @@ namespace Peltabex.Parade
             return pins;
         }
 
-        public async Task<List<Marker>> GetMarkers(Enums.MarkerType makerType, string eventId, bool checkLocalDb = true)
+        public async Task<List<Marker>> GetMarkers(Enums.MarkerType markerType, string eventId, bool checkLocalDb = true)
         {
             List<Marker> markers = null;
 
@@ -141,15 +141,15 @@ namespace Peltabex.Parade
                 {
                     // Local markers are looked up by type only. eventId is used just for the web
                     // call.
-                    markers = mDatabase.GetMarkers(makerType);
+                    markers = mDatabase.GetMarkers(markerType);
                 }
 
                 if (markers == null || markers.Count == 0)
                 {
-                    markers = await mContestService.GetMarkersAsync(makerType, eventId);
+                    markers = await mContestService.GetMarkersAsync(markerType, eventId);
                     if (markers == null)
                     {
-                        markers = mDatabase.GetMarkers(makerType);
+                        markers = mDatabase.GetMarkers(markerType);
                     }
                     else if (!checkLocalDb)
                     {

@@ -27,7 +27,7 @@ namespace Peltabex.Parade
 
         public async Task<branoRo.Models.Event> GetEventAsync(string eventId)
         {
-            Event Line = null;
+            Event theEvent = null;
             var uri = string.Format(Constants.UrlLineup, eventId);
             try
             {
@@ -35,13 +35,13 @@ namespace Peltabex.Parade
                 if (response.IsSuccessStatusCode)
                 {
                     var content = await response.Content.ReadAsStringAsync();
-                    Line = JsonConvert.DeserializeObject<Event>(content);
+                    theEvent = JsonConvert.DeserializeObject<Event>(content);
                 }
             }
             catch (Exception ex)
             {
             }
-            return Line;
+            return theEvent;
         }
 
 

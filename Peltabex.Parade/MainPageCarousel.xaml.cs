@@ -53,17 +53,17 @@ namespace Peltabex.Parade
 
         int SetCalendarItem()
         {
-            int Count = carCalEvent.ItemsSource.OfType<CalendarEvent>().Count();
+            int count = carCalEvent.ItemsSource.OfType<CalendarEvent>().Count();
             DateTime today = DateTime.Today;
             CalendarEvent[] calEvents = carCalEvent.ItemsSource.OfType<CalendarEvent>().ToArray();
 
             int i;
-            for (i = 0; i < Count; i++)
+            for (i = 0; i < count; i++)
             {
                 DateTime activity = calEvents[i].DateEventStart.Date;
 
                 int diff = activity.CompareTo(today);
-                if (diff == 0 || diff > 0 || i == Count - 1)
+                if (diff == 0 || diff > 0 || i == count - 1)
                 {
                     break;
                 }
@@ -71,14 +71,14 @@ namespace Peltabex.Parade
 
             carCalEvent.SetValue(CarouselView.PositionProperty, i);
 
-            return Count;
+            return count;
         }
 
         int SetRandomDealItem()
         {
-            int Count = carDeal.ItemsSource.OfType<Deal>().Count();
+            int count = carDeal.ItemsSource.OfType<Deal>().Count();
 
-            int pos = random.Next(Count);
+            int pos = random.Next(count);
             {
                 carDeal.SetValue(CarouselView.PositionProperty, pos);
             }
@@ -111,7 +111,7 @@ namespace Peltabex.Parade
 
             var gettingLineup = App.ContestManager.GetPathPins(Constants.LineupPinsId);
 
-            var gettingPotties = App.ContestManager.GetMarkers(MarkerType.PortaPotty, Constants.PortPottyMarkersId);
+            var gettingPotties = App.ContestManager.GetMarkers(MarkerType.PortaPotty, Constants.PortaPottyMarkersId);
 
             Task.Run(async () =>
             {

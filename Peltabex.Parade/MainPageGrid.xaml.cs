@@ -70,7 +70,7 @@ namespace Peltabex.Parade
 			App.ContestManager.GetEventAsync(Constants.ContestId, false);
 			App.ContestManager.GetPathPins(Constants.RoutePinsId, false);
 			App.ContestManager.GetPathPins(Constants.LineupPinsId, false);
-			App.ContestManager.GetMarkers(branoRo.Models.Enums.MarkerType.PortaPotty, Constants.PortPottyMarkersId, false);
+			App.ContestManager.GetMarkers(branoRo.Models.Enums.MarkerType.PortaPotty, Constants.PortaPottyMarkersId, false);
 			App.FeedManager.GetFeedsAsync(Constants.UrlParadeInfo, false);
 			App.ContestManager.GetCalendarEvents(Constants.ContestId, false);
 		}

@@ -85,7 +85,7 @@ namespace Peltabex.Parade
 		{ 
 			get 
 			{
-				mPortaPottyMarkers = Task.Run(() => App.ContestManager.GetMarkers(MarkerType.PortaPotty, Constants.PortPottyMarkersId, true)).Result; 
+				mPortaPottyMarkers = Task.Run(() => App.ContestManager.GetMarkers(MarkerType.PortaPotty, Constants.PortaPottyMarkersId, true)).Result; 
 				return mPortaPottyMarkers;
 			}
 			set 
@@ -171,11 +171,11 @@ namespace Peltabex.Parade
 
 					if (count == 1)
 					{
-						paradePins.Add(GetParadePin(pin, "ParardeStart", "Pararde Start", "", "", "", PinType.Place, 0f, MarkerType.Start));
+						paradePins.Add(GetParadePin(pin, "ParadeStart", "Pararde Start", "", "", "", PinType.Place, 0f, MarkerType.Start));
 					}
 					else if (count == mRoutePathPins.Count)
 					{
-						paradePins.Add(GetParadePin(pin, "ParardeEnd", "Pararde End", "", "", "", PinType.Place, 0f, MarkerType.End));
+						paradePins.Add(GetParadePin(pin, "ParadeEnd", "Pararde End", "", "", "", PinType.Place, 0f, MarkerType.End));
 					}
 					count++;
 				}

@@ -179,12 +179,12 @@ namespace Peltabex.Parade
 			return events;
 		}
 
-		public void SaveEvents(List<CalendarEvent> calenderEvents)
+		public void SaveEvents(List<CalendarEvent> calendarEvents)
 		{
 			try {
 				lock (mDatabase) mDatabase.RunInTransaction (() => {
 					mDatabase.DeleteAll <CalendarEvent> ();
-					mDatabase.InsertOrReplaceAllWithChildren (calenderEvents, true);
+					mDatabase.InsertOrReplaceAllWithChildren (calendarEvents, true);
 				});
 			} catch (Exception) {
 			}

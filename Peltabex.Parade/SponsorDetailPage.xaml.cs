@@ -25,9 +25,9 @@ namespace Peltabex.Parade
       if (ee != null)
       {
         CreateHeader(ee);
-        foreach (var EventEntryDeal in ee.EventEntryDeals)
+        foreach (var deal in ee.EventEntryDeals)
         {
-          slSponsorInfo.Children.Add(CreateDetail(EventEntryDeal));
+          slSponsorInfo.Children.Add(CreateDetail(deal));
         }
       }
     }
@@ -38,9 +38,9 @@ namespace Peltabex.Parade
       if (ee != null)
       {
         CreateHeader(ee);
-        foreach (var EventEntryDeal in ee.EventEntryDeals)
+        foreach (var deal in ee.EventEntryDeals)
         {
-          slSponsorInfo.Children.Add(CreateDetail(EventEntryDeal));
+          slSponsorInfo.Children.Add(CreateDetail(deal));
         }
       }
     }

@@ -73,13 +73,13 @@ namespace Peltabex.Parade
                 {
                     foreach (branoRo.Models.EventGroup g in mEvent.EventGroups.OrderBy(g => g.ViewOrder))
                     {
-                        List<branoRo.Models.EventEntry> oes = g.EventEntries.OrderBy(o => o.Position).ToList();
+                        List<branoRo.Models.EventEntry> entries = g.EventEntries.OrderBy(o => o.Position).ToList();
 
                         SponsorGroup sg = new SponsorGroup(g.Name, "");
 
-                        foreach (branoRo.Models.EventEntry act in oes)
+                        foreach (branoRo.Models.EventEntry entry in entries)
                         {
-                            sg.Add(new SponsorModel(act.Id.ToString(), act.Name?.Trim(), act.Description?.Trim(), act.ShortDescription?.Trim(), act.Address?.Trim(), act.Website?.Trim(), act.Email?.Trim(), act.Phone?.Trim(),act.Fax?.Trim(), act.Postal?.Trim(),act.Unit?.Trim(), act.Street?.Trim(), act.City?.Trim(), act.Region?.Trim(), act.Country?.Trim(), Utilities.Base64ToImage(act.Logo)?.Source));
+                            sg.Add(new SponsorModel(entry.Id.ToString(), entry.Name?.Trim(), entry.Description?.Trim(), entry.ShortDescription?.Trim(), entry.Address?.Trim(), entry.Website?.Trim(), entry.Email?.Trim(), entry.Phone?.Trim(),entry.Fax?.Trim(), entry.Postal?.Trim(),entry.Unit?.Trim(), entry.Street?.Trim(), entry.City?.Trim(), entry.Region?.Trim(), entry.Country?.Trim(), Utilities.Base64ToImage(entry.Logo)?.Source));
                         }
 
                         GroupedItems.Add(sg);

@@ -40,19 +40,19 @@ namespace Peltabex.Parade
         /// </summary>
         /// <param name="text"></param>
         /// <param name="color"></param>
-        /// <param name="fountSize"></param>
+        /// <param name="fontSize"></param>
         /// <param name="horizontalOptions"></param>
         /// <param name="fontAttributes"></param>
         /// <param name="uri"></param>
         /// <returns></returns>
-        public static Label CreateLabel(string text, Color color, double fountSize = 16, LayoutOptions horizontalOptions = default(LayoutOptions), FontAttributes fontAttributes = FontAttributes.None, string uri = "")
+        public static Label CreateLabel(string text, Color color, double fontSize = 16, LayoutOptions horizontalOptions = default(LayoutOptions), FontAttributes fontAttributes = FontAttributes.None, string uri = "")
         {
             var label = new Label
             {
                 Text = text,
                 TextColor = color,
                 HorizontalOptions = horizontalOptions,
-                FontSize = fountSize,
+                FontSize = fontSize,
                 FontAttributes = fontAttributes
             };
 

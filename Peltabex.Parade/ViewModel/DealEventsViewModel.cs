@@ -46,21 +46,21 @@ namespace Peltabex.Parade.ViewModel
                         // their fetched order.
                         foreach (var eventEntry in eventGroup.EventEntries.OrderBy(o => o.Position).ToList())
                         {
-                            foreach (var ee in eventEntry.EventEntryDeals)
+                            foreach (var deal in eventEntry.EventEntryDeals)
                             {
                                 // Each deal gets its entry's Name, and all other fields come from
                                 // the deal itself.
                                 dealSource.Add(new Deal
                                         {
                                             Name = eventEntry.Name,
-                                            Id = ee.Id,
-                                            EventId = ee.EventId,
-                                            EventGroupId = ee.EventGroupId,
-                                            EventEntryId = ee.EventEntryId,
-                                            Title = ee.Title,
-                                            Description = ee.Description,
-                                            Image = ee.Image,
-                                            ImgSource = String.IsNullOrEmpty(ee.Image) ? null : Utilities.Base64ToImage(ee.Image)?.Source
+                                            Id = deal.Id,
+                                            EventId = deal.EventId,
+                                            EventGroupId = deal.EventGroupId,
+                                            EventEntryId = deal.EventEntryId,
+                                            Title = deal.Title,
+                                            Description = deal.Description,
+                                            Image = deal.Image,
+                                            ImgSource = String.IsNullOrEmpty(deal.Image) ? null : Utilities.Base64ToImage(deal.Image)?.Source
                                         });
                             }
                         }
