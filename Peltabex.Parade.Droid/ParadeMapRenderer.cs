@@ -10,13 +10,12 @@ using Android.Gms.Maps.Model;
 
 using Peltabex.Parade;
 using Peltabex.Parade.Droid;
-using RendererMap = Peltabex.Parade.Droid.ParadeMapRenderer;
 using static branoRo.Models.Enums;
 
 using static Android.Gms.Maps.GoogleMap;
 using Android.App;
 
-[assembly: ExportRenderer(typeof(ParadeRouteMap), typeof(RendererMap))]
+[assembly: ExportRenderer(typeof(ParadeRouteMap), typeof(ParadeMapRenderer))]
 
 namespace Peltabex.Parade.Droid
 {
@@ -79,7 +78,7 @@ namespace Peltabex.Parade.Droid
                 // removed.
                 if (mMap.RouteCoordinates != null || mPolylineRoute != null)
                 {
-                  mPolylineRoute = UpdatePolyLine(mMap.RouteCoordinates, 1727987712, mPolylineRoute);
+                  mPolylineRoute = UpdatePolyLine(mMap.RouteCoordinates, 0x66FF0000, mPolylineRoute);
                     mMap.IsRouteSet = true;
                 }
             }
@@ -92,7 +91,7 @@ namespace Peltabex.Parade.Droid
                 // Unlike the route, the lineup is redrawn on every change.
                 if (mMap.LineUpCoordinates != null || mPolylineLineup != null)
                 {
-                    mPolylineLineup = UpdatePolyLine(mMap.LineUpCoordinates, 1711308800, mPolylineLineup);
+                    mPolylineLineup = UpdatePolyLine(mMap.LineUpCoordinates, 0x66008000, mPolylineLineup);
                 }
             }
         }

@@ -49,7 +49,7 @@ namespace Peltabex.Parade
         {
             List<ContestPathPin> pins = null;
 
-            var uri = new Uri(string.Format(Constants.UrlRoutePins, id.ToString()));
+            var uri = new Uri(string.Format(Constants.UrlRoutePins, id));
             try
             {
                 var response = await client.GetAsync(uri);
@@ -99,7 +99,7 @@ namespace Peltabex.Parade
         {
             List<CalendarEvent> calendarEvents = null;
 
-            var uri = new Uri(string.Format(Constants.UrlEvents, contestid.ToString()));
+            var uri = new Uri(string.Format(Constants.UrlEvents, contestid));
 
             try
             {

@@ -50,10 +50,9 @@ namespace Peltabex.Parade
 		{
 			var lv = (ListView)(sender as ViewCell).Parent;
 
-			var deal = new Deal();
-			deal = lv.SelectedItem as Deal;
+			var deal = lv.SelectedItem as Deal;
 
-			var newPage = (SponsorDetailPage)Activator.CreateInstance(typeof(SponsorDetailPage));    
+			var newPage = new SponsorDetailPage();
 			newPage.SetEventEntry(deal.EventEntryId);
 
 			await Navigation.PushAsync(newPage);

@@ -56,12 +56,12 @@ namespace Peltabex.Parade
                 {
                     var groups = (from o in mEvent.EventGroups orderby o.ViewOrder ascending select o).ToList();
 
-                    foreach (var g in groups.ToList())
+                    foreach (var g in groups)
                     {
                         var entries = (from o in g.EventEntries orderby o.Position ascending select o).ToList();
 
                         var grp = new LineupGroup(g.Name?.Trim(), g.Name?.Trim(), g.Description?.Trim(), g.Manager?.Trim(), g.Location?.Trim());
-                        foreach (var e in entries.ToList())
+                        foreach (var e in entries)
                         {
                             var img = Utilities.Base64ToImage(e.Logo);
 

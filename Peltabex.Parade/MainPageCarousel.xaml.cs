@@ -149,7 +149,7 @@ namespace Peltabex.Parade
             Deal[] deals = carDeal.ItemsSource.OfType<Deal>().ToArray();
             int pos = carDeal.Position;
             Deal tappedDeal = deals[pos];
-            SponsorDetailPage detPage = (SponsorDetailPage)Activator.CreateInstance(typeof(SponsorDetailPage));
+            var detPage = new SponsorDetailPage();
             detPage.SetEventEntry(tappedDeal.EventEntryId);
             Navigation.PushAsync(detPage);
         }
@@ -160,8 +160,8 @@ namespace Peltabex.Parade
             int pos = carCalEvent.Position;
             var calEvent = calEvents[pos];
 
-            var detPage = (EventDetailPage)Activator.CreateInstance(typeof(EventDetailPage));
-            if (detPage.SetCalEvent(calEvent) == true)
+            var detPage = new EventDetailPage();
+            if (detPage.SetCalEvent(calEvent))
                 await Navigation.PushAsync(detPage);
         }
 
