@@ -28,11 +28,11 @@ namespace Peltabex.Parade
             try
             {
                 // A non-Guid eventId returns null without touching either store.
-                if (Guid.TryParse(eventId, out var evntId))
+                if (Guid.TryParse(eventId, out var eventGuid))
                 {
                     if (checkLocalDb)
                     {
-                        theEvent = mDatabase.GetEvent(evntId);
+                        theEvent = mDatabase.GetEvent(eventGuid);
                     }
 
                     if (theEvent == null)
@@ -42,7 +42,7 @@ namespace Peltabex.Parade
                         {
                             // The web gave nothing, so the local store is tried again. This
                             // matters when checkLocalDb was false.
-                            theEvent = mDatabase.GetEvent(evntId);
+                            theEvent = mDatabase.GetEvent(eventGuid);
                         }
                         else
                         {
